@@ -9,7 +9,8 @@ using KNmZalvonixBD.ServiceReference;
 
 namespace KNmZalvonixWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's WCF sends a FaultException's own message to the client only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorKNmZalvonix : IKNmZalvonixWCF, IDisposable
     {
         static readonly ConcurrentDictionary<string, object> proveedores = new ConcurrentDictionary<string, object>();
