@@ -14,7 +14,7 @@ namespace KNmZalvonixBD
         #region METODOS
 
         [ComVisible(true)]
-        void Set_Appserver(String valueA, String valueB); 
+        void Set_Appserver(String servidor, String puerto); 
         [ComVisible(true)]
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         [ComVisible(true)]
@@ -46,8 +46,8 @@ namespace KNmZalvonixBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         public KNmZalvonix()
         {
@@ -55,16 +55,16 @@ namespace KNmZalvonixBD
 
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String servidor, String puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<Serv.IKNmZalvonixWCF>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_puerto = puerto;
+            com = new ServiceWrapper<Serv.IKNmZalvonixWCF>(servidor, puerto).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
