@@ -430,8 +430,7 @@ namespace KNmZalvonixBD
             try
             {
                 object[] aPDataIN = (object[])pDataIN;
-                int result = com.GenerarRMT(aPDataIN);
-                return result;
+                return com.GenerarRMT(aPDataIN);
             }
             catch (FaultException ex)
             {
